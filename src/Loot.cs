@@ -7,9 +7,7 @@ internal static class LootPatch {
     var byId = Plugin.Registered.ToDictionary(x => x.itemID, x => x.GetComponent<FoodMarker>().Definition);
     foreach (var pool in LootData.AllSpawnWeightData) {
       if (!pool.Key.ToString().StartsWith("Luggage", StringComparison.Ordinal)) continue;
-      double share = pool.Key.ToString() == "LuggageCursed"
-        ? Plugin.CursedLootShare.Value
-        : pool.Key.ToString() == "LuggageClown" ? Plugin.ClownLootShare.Value : Plugin.LootShare.Value;
+      double share = ShareFor(pool.Key.ToString());
       foreach (ushort id in byId.Keys) pool.Value.Remove(id);
       if (share <= 0) continue;
       foreach (ushort id in pool.Value.Keys.ToArray()) pool.Value[id] *= 128;
@@ -32,6 +30,9 @@ internal static class LootPatch {
       }
     }
   }
+  internal static double ShareFor(string poolName) => poolName == "LuggageCursed"
+        ? Plugin.CursedLootShare.Value
+        : poolName == "LuggageClown" ? Plugin.ClownLootShare.Value : Plugin.LootShare.Value;
   private static string LootTier(FoodDefinition food, string poolName) {
     if (food.id is "golden_apple" or "enchanted_golden_apple" or "chorus_fruit") return "special";
     if (poolName == "LuggageCursed" && food.id == "rotten_flesh") return "uncommon";

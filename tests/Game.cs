@@ -1,0 +1,19 @@
+using System; using System.Diagnostics; using System.IO; using System.Linq; using MinecraftFoods; using UnityEngine;
+
+// The plug-in keeps static state: the example's start loads it once for all tests.
+public sealed class Game {
+  public Game() => Program.Start();
+  public static Item Spawn(string id) {
+    var item = UnityEngine.Object.Instantiate(Plugin.Registered.Single(x => x.GetComponent<FoodMarker>().foodId == id));
+    item.gameObject.SetActive(true); return item;
+  }
+  public static void Frames(float seconds) { for (float t = 0; t < seconds; t += .05f) PlayerLoop.Frame(.05f); }
+  // Runs the example from a folder as its own process.
+  public static (int code, string output) Run(string folder, params string[] args) {
+    var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+    foreach (var arg in new[] { "exec", "--runtimeconfig", Path.Combine(AppContext.BaseDirectory, "tests.runtimeconfig.json"), Path.Combine(folder, "example.dll") }.Concat(args)) start.ArgumentList.Add(arg);
+    using var process = Process.Start(start); string output = process.StandardOutput.ReadToEnd(); process.WaitForExit();
+    return (process.ExitCode, output);
+  }
+}
+[CollectionDefinition("game")] public sealed class GameCollection : ICollectionFixture<Game> { }
