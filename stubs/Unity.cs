@@ -82,7 +82,8 @@ namespace UnityEngine {
   public class Behaviour : Component { public bool enabled = true; }
   public class Coroutine { }
   public class MonoBehaviour : Behaviour {
-    public Coroutine StartCoroutine(IEnumerator routine) { PlayerLoop.Routines.Add((this, routine)); return new Coroutine(); }
+    // Runs the routine up to its first yield now, then a step each frame.
+    public Coroutine StartCoroutine(IEnumerator routine) { if (routine.MoveNext()) PlayerLoop.Routines.Add((this, routine)); return new Coroutine(); }
   }
   public class ScriptableObject : Object { }
 

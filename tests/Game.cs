@@ -8,6 +8,11 @@ public sealed class Game {
     item.gameObject.SetActive(true); return item;
   }
   public static void Frames(float seconds) { for (float t = 0; t < seconds; t += .05f) PlayerLoop.Frame(.05f); }
+  public static string Capture(Action action) {
+    var output = new StringWriter(); var standard = Console.Out; Console.SetOut(output);
+    try { action(); } finally { Console.SetOut(standard); }
+    return output.ToString();
+  }
   // Runs the example from a folder as its own process.
   public static (int code, string output) Run(string folder, params string[] args) {
     var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
