@@ -263,4 +263,4 @@ namespace UnityEngine {
 }
 namespace UnityEngine.Audio { public sealed class AudioMixerGroup : Object { } }
 namespace UnityEngine.UI { public sealed class RawImage : Behaviour { public Texture texture; public Color color = Color.white; } }
-namespace TMPro { public sealed class TextMeshProUGUI : UnityEngine.Behaviour { public string text; } }
+namespace TMPro { public sealed class TextMeshProUGUI : UnityEngine.Behaviour { public string text { get; set; } } }

@@ -1,8 +1,7 @@
-using System; using HarmonyLib; using MinecraftFoods; using Peak.Afflictions; using UnityEngine; using S = CharacterAfflictions.STATUSTYPE;
+using System; using HarmonyLib; using MinecraftFoods; using Peak.Afflictions; using UnityEngine; using S = CharacterAfflictions.STATUSTYPE; using static Game;
 
 [Collection("game")]
 public sealed class EatTests {
-  static Character Player(float x = 0) { var c = new GameObject("Player").AddComponent<Character>(); c.transform.position = new Vector3(x, 0, 0); return c; }
   static float Status(Character c, S status) => c.refs.afflictions.GetCurrentStatus(status);
   static FoodPlayerState State(Character c) => c.gameObject.AddComponent<FoodPlayerState>();
   static FoodDefinition Food(string id) => Plugin.Foods[id];

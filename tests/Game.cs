@@ -7,6 +7,7 @@ public sealed class Game {
     var item = UnityEngine.Object.Instantiate(Plugin.Registered.Single(x => x.GetComponent<FoodMarker>().foodId == id));
     item.gameObject.SetActive(true); return item;
   }
+  public static Character Player(float x = 0) { var c = new GameObject("Player").AddComponent<Character>(); c.transform.position = new Vector3(x, 0, 0); return c; }
   public static void Frames(float seconds) { for (float t = 0; t < seconds; t += .05f) PlayerLoop.Frame(.05f); }
   public static string Capture(Action action) {
     var output = new StringWriter(); var standard = Console.Out; Console.SetOut(output);
