@@ -9,7 +9,7 @@ public sealed class LoadTests {
       Item item = Plugin.Registered.Single(x => x.GetComponent<FoodMarker>().foodId == food.id);
       Assert.Same(item, SingletonAsset<ItemDatabase>.Instance.itemLookup[item.itemID]);
       Assert.Equal(food.name, item.UIData.itemName); Assert.True(item.UIData.icon);
-      Assert.NotEmpty(item.GetComponent<FoodMarker>().mesh.sharedMesh.vertices);
+      Assert.Equal(4 * (2 * 16 * 16 + 4 * 16), item.GetComponent<FoodMarker>().mesh.sharedMesh.vertices.Length); // opaque 16x16: front, back and border sides
     }
     Assert.Equal(19, Plugin.Registered.Select(x => x.itemID).Distinct().Count());
     Assert.Contains("LuggageClown: Minecraft", File.ReadAllText(Path.Combine(BepInEx.Paths.BepInExRootPath, "MinecraftFoods-diagnostics.txt")));
