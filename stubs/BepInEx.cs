@@ -1,6 +1,6 @@
 // Stand-in for BepInEx 5, the plug-in loader, which can't be had here: plug-in attributes and info, a logger that
-// writes to standard output, and settings bound in memory. Not BepInEx's code; only what Minecraft Foods calls.
-using System; using System.Collections.Generic; using System.IO; using System.Reflection; using BepInEx.Configuration; using BepInEx.Logging;
+// writes to standard output, and settings read from the config file. Not BepInEx's code; only what Minecraft Foods calls.
+using System; using System.Collections.Generic; using System.Globalization; using System.IO; using System.Reflection; using BepInEx.Configuration; using BepInEx.Logging;
 
 namespace BepInEx {
   [AttributeUsage(AttributeTargets.Class)]
@@ -45,11 +45,19 @@ namespace BepInEx.Configuration {
   public sealed class ConfigDescription { public string Description; public AcceptableValueBase AcceptableValues; public ConfigDescription(string description, AcceptableValueBase acceptableValues = null) { Description = description; AcceptableValues = acceptableValues; } }
   public sealed class ConfigEntry<T> { public T Value; public ConfigDescription Description; }
   public sealed class ConfigFile {
-    readonly Dictionary<string, object> entries = new();
+    readonly Dictionary<string, object> entries = new(); readonly Dictionary<string, string> saved = new();
     public string ConfigFilePath { get; }
-    public ConfigFile(string configPath) => ConfigFilePath = configPath;
+    // Reads the values saved in the file ("[Section]" and "Key = Value" lines); nothing is written back.
+    public ConfigFile(string configPath) {
+      ConfigFilePath = configPath; string section = "";
+      foreach (string line in File.Exists(configPath) ? File.ReadAllLines(configPath) : new string[0]) {
+        if (line.StartsWith("[")) section = line.Trim().Trim('[', ']');
+        else if (line.Contains("=")) saved[section + "." + line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+      }
+    }
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null) {
-      if (!entries.TryGetValue(section + "." + key, out var entry)) entries[section + "." + key] = entry = new ConfigEntry<T> { Value = defaultValue, Description = configDescription };
+      if (!entries.TryGetValue(section + "." + key, out var entry))
+        entries[section + "." + key] = entry = new ConfigEntry<T> { Value = saved.TryGetValue(section + "." + key, out string text) ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture) : defaultValue, Description = configDescription };
       return (ConfigEntry<T>)entry;
     }
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) => Bind(section, key, defaultValue, new ConfigDescription(description));

@@ -14,6 +14,14 @@ public sealed class Game {
     try { action(); } finally { Console.SetOut(standard); }
     return output.ToString();
   }
+  // A copy of the test's output folder, from which the example can run with its own files.
+  public static string CopyOfOutput() {
+    string folder = Directory.CreateTempSubdirectory().FullName;
+    foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories)) {
+      string to = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file)); Directory.CreateDirectory(Path.GetDirectoryName(to)); File.Copy(file, to);
+    }
+    return folder;
+  }
   // Runs the example from a folder as its own process.
   public static (int code, string output) Run(string folder, params string[] args) {
     var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };

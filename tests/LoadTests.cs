@@ -36,10 +36,17 @@ public sealed class LoadTests {
 
   [Fact]
   public void A_broken_catalogue_fails_the_load_is_logged_and_ends_the_audit_with_2() {
-    string folder = Directory.CreateTempSubdirectory().FullName;
-    foreach (string file in Directory.GetFiles(AppContext.BaseDirectory)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+    string folder = Game.CopyOfOutput(); Directory.CreateDirectory(Path.Combine(folder, "BepInEx", "config"));
     File.WriteAllText(Path.Combine(folder, "catalogue.json"), File.ReadAllText("catalogue.json").Replace("\"scorch\": 2, \"wreck\": 4", "\"scorch\": 2, \"wreck\": 2"));
     var (code, output) = Game.Run(folder, "--mcfoods-audit");
     Assert.Equal(2, code); Assert.Contains("initialization failed: System.IO.InvalidDataException: Invalid food definition: beef", output);
+  }
+
+  [Fact]
+  public void With_GripTemplate_SmallEgg_the_foods_are_made_from_NestEgg_Raven() {
+    string folder = Game.CopyOfOutput(); Directory.CreateDirectory(Path.Combine(folder, "BepInEx", "config"));
+    File.WriteAllText(Path.Combine(folder, "BepInEx", "config", Plugin.Id + ".cfg"), "[Visuals]\nGripTemplate = SmallEgg\n");
+    Assert.Equal(0, Game.Run(folder).code);
+    Assert.Contains("Grip template: NestEgg_Raven", File.ReadAllText(Path.Combine(folder, "BepInEx", "MinecraftFoods-diagnostics.txt")));
   }
 }
