@@ -34,7 +34,7 @@ public sealed class CookTests {
   public void An_inventory_slot_shows_the_icon_tint_and_name_of_the_stage_and_follows_a_new_one() {
     var ui = new GameObject("Slot").AddComponent<InventoryItemUI>(); ui.icon = ui.gameObject.AddComponent<RawImage>(); ui.nameText = ui.gameObject.AddComponent<TextMeshProUGUI>();
     var data = Cooked(1);
-    ui.SetItem(new ItemSlot { prefab = Plugin.Registered.Find(x => x.GetComponent<FoodMarker>().foodId == "beef"), data = data });
+    ui.SetItem(new ItemSlot { prefab = Game.Prefab("beef"), data = data });
     Assert.Equal("cooked_beef", ui.icon.texture.name); Assert.Equal(Beef.TintAt(1), ui.icon.color); Assert.Equal("牛排", ui.nameText.text);
     ((IntItemData)data.data[DataEntryKey.CookedAmount]).Value = Beef.scorch; ui.UpdateCookedAmount();
     Assert.Equal(Beef.TintAt(Beef.scorch), ui.icon.color); Assert.Equal("牛排（烧焦）", ui.nameText.text);

@@ -3,8 +3,9 @@ using System; using System.Diagnostics; using System.IO; using System.Linq; usin
 // The plug-in keeps static state: the example's start loads it once for all tests.
 public sealed class Game {
   public Game() => Program.Start();
+  public static Item Prefab(string id) => Plugin.Registered.Single(x => x.GetComponent<FoodMarker>().foodId == id);
   public static Item Spawn(string id) {
-    var item = UnityEngine.Object.Instantiate(Plugin.Registered.Single(x => x.GetComponent<FoodMarker>().foodId == id));
+    var item = UnityEngine.Object.Instantiate(Prefab(id));
     item.gameObject.SetActive(true); return item;
   }
   public static Character Player(float x = 0) { var c = new GameObject("Player").AddComponent<Character>(); c.transform.position = new Vector3(x, 0, 0); return c; }

@@ -6,7 +6,7 @@ public sealed class LoadTests {
   public void Every_catalogue_food_is_registered_with_model_and_icon_and_diagnostics_are_written() {
     Assert.Equal(19, Plugin.Foods.Count);
     foreach (FoodDefinition food in Plugin.Foods.Values) {
-      Item item = Plugin.Registered.Single(x => x.GetComponent<FoodMarker>().foodId == food.id);
+      Item item = Game.Prefab(food.id);
       Assert.Same(item, SingletonAsset<ItemDatabase>.Instance.itemLookup[item.itemID]);
       Assert.Equal(food.name, item.UIData.itemName); Assert.True(item.UIData.icon);
       Assert.Equal(4 * (2 * 16 * 16 + 4 * 16), item.GetComponent<FoodMarker>().mesh.sharedMesh.vertices.Length); // opaque 16x16: front, back and border sides
