@@ -52,12 +52,13 @@ namespace BepInEx.Configuration {
       ConfigFilePath = configPath; string section = "";
       foreach (string line in File.Exists(configPath) ? File.ReadAllLines(configPath) : new string[0]) {
         if (line.StartsWith("[")) section = line.Trim().Trim('[', ']');
-        else if (line.Contains("=")) saved[section + "." + line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+        else if (line.IndexOf('=') is int at and > 0) saved[section + "." + line.Substring(0, at).Trim()] = line.Substring(at + 1).Trim();
       }
     }
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null) {
-      if (!entries.TryGetValue(section + "." + key, out var entry))
-        entries[section + "." + key] = entry = new ConfigEntry<T> { Value = saved.TryGetValue(section + "." + key, out string text) ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture) : defaultValue, Description = configDescription };
+      string id = section + "." + key;
+      if (!entries.TryGetValue(id, out var entry))
+        entries[id] = entry = new ConfigEntry<T> { Value = saved.TryGetValue(id, out string text) ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture) : defaultValue, Description = configDescription };
       return (ConfigEntry<T>)entry;
     }
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) => Bind(section, key, defaultValue, new ConfigDescription(description));
