@@ -36,6 +36,7 @@ internal static class LootPatch {
   private static string LootTier(FoodDefinition food, string poolName) {
     if (food.id is "golden_apple" or "enchanted_golden_apple" or "chorus_fruit") return "special";
     if (poolName == "LuggageCursed" && food.id == "rotten_flesh") return "uncommon";
-    return string.IsNullOrEmpty(food.rarity) ? "common" : food.rarity.ToLowerInvariant();
+    string rarity = food.rarity?.ToLowerInvariant();
+    return rarity == "epic" ? "special" : rarity is "uncommon" or "rare" or "special" ? rarity : "common";
   }
 }

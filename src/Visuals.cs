@@ -40,6 +40,7 @@ internal static class Visuals {
   internal static void Build(Item item, FoodMarker marker) {
     Vector3 at = Vector3.zero; float size = .3f;
     foreach (var old in item.GetComponentsInChildren<MeshRenderer>(true)) {
+      if (!old) continue; // already destroyed with its parent
       var bounds = old.GetComponent<MeshFilter>()?.sharedMesh?.bounds ?? default; at = old.transform.localPosition;
       if (bounds.size.x > 0) size = Mathf.Max(bounds.size.x, bounds.size.y) * old.transform.localScale.x;
       Object.DestroyImmediate(old.gameObject);

@@ -1,4 +1,4 @@
-using System; using System.IO; using System.Linq; using MinecraftFoods; using Zorro.Core;
+using System; using System.IO; using System.Linq; using MinecraftFoods; using UnityEngine; using Zorro.Core;
 
 [Collection("game")]
 public sealed class LoadTests {
@@ -13,6 +13,11 @@ public sealed class LoadTests {
     }
     Assert.Equal(19, Plugin.Registered.Select(x => x.itemID).Distinct().Count());
     Assert.Contains("LuggageClown: Minecraft", File.ReadAllText(Path.Combine(BepInEx.Paths.BepInExRootPath, "MinecraftFoods-diagnostics.txt")));
+    // A model with a renderer below it is replaced whole, where the model stood.
+    Item nested = Game.Spawn("beef"); var marker = nested.GetComponent<FoodMarker>();
+    var below = new GameObject("Below"); below.transform.SetParent(marker.visual.transform, false); below.transform.localPosition = Vector3.one; below.AddComponent<MeshRenderer>();
+    Visuals.Build(nested, marker);
+    Assert.Equal(new Vector3(0, .05f, 0), Assert.Single(nested.GetComponentsInChildren<MeshRenderer>(true)).transform.localPosition);
   }
 
   static double Share(SpawnPool pool, Func<FoodDefinition, bool> which) {
@@ -26,9 +31,12 @@ public sealed class LoadTests {
       Assert.Equal(share, Share(pool, f => true), .001);
       Assert.Equal(share * special, Share(pool, f => f.id is "golden_apple" or "enchanted_golden_apple" or "chorus_fruit"), .001);
     }
-    Plugin.CursedLootShare.Value = 0;
-    try { LootData.PopulateLootData(); Assert.Equal(0, Share(SpawnPool.LuggageCursed, f => true)); Assert.Equal(.25, Share(SpawnPool.LuggageJungle, f => true), 2); }
-    finally { Plugin.CursedLootShare.Value = .35f; LootData.PopulateLootData(); }
+    Plugin.CursedLootShare.Value = 0; Plugin.Foods["beef"].rarity = "epic"; // an epic food outside the three special ones
+    try {
+      LootData.PopulateLootData(); Assert.Equal(0, Share(SpawnPool.LuggageCursed, f => true)); Assert.Equal(.25, Share(SpawnPool.LuggageJungle, f => true), 2);
+      Assert.Equal(.25 * .03, Share(SpawnPool.LuggageJungle, f => f.rarity == "epic"), .001);
+    }
+    finally { Plugin.CursedLootShare.Value = .35f; Plugin.Foods["beef"].rarity = "common"; LootData.PopulateLootData(); }
   }
 
   [Fact]
