@@ -50,7 +50,7 @@ namespace MinecraftFoods
         public FoodDefinition Definition => Plugin.Foods.TryGetValue(foodId ?? "", out var f) ? f : null;
         public int Stage => ReadStage(item ? item.data : GetComponent<Item>()?.data);
         public static int ReadStage(ItemInstanceData data) =>
-            data != null && data.TryGetDataEntry<IntItemData>((DataEntryKey)1, out var x) ? Mathf.Clamp(x.Value, 0, 12) : 0;
+            data != null && data.TryGetDataEntry<IntItemData>(DataEntryKey.CookedAmount, out var x) ? Mathf.Clamp(x.Value, 0, 12) : 0;
         private void Awake() => item = GetComponent<Item>();
         private int lastStage = -1;
         public void Refresh()
@@ -81,7 +81,7 @@ namespace MinecraftFoods
             var c = character;
             var marker = item.GetComponent<FoodMarker>();
             if (!c || !c.IsLocal || !marker || item.consuming || Time.time - lastUse < 0.3f || marker.Stage >= marker.Definition.wreck) return;
-            if (item.totalUses > 0 && item.GetData<OptionableIntItemData>((DataEntryKey)2).Value <= 0) return;
+            if (item.totalUses > 0 && item.GetData<OptionableIntItemData>(DataEntryKey.ItemUses).Value <= 0) return;
             lastUse = Time.time;
             (c.GetComponent<FoodPlayerState>() ?? c.gameObject.AddComponent<FoodPlayerState>()).Eat(marker.Definition, marker.Stage);
             if (item.totalUses > 1) item.GetComponent<Action_ReduceUses>().RunAction();
