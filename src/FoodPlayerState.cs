@@ -148,7 +148,7 @@ namespace MinecraftFoods
                 {
                     if (c.GetComponentInParent<Character>() == character || c.GetComponentInParent<Item>()) continue;
                     string n = c.name.ToLowerInvariant();
-                    if ((!c.isTrigger || n.Contains("lava") || n.Contains("water") || n.Contains("kill") || n.Contains("death") || n.Contains("fire")))
+                    if (!c.isTrigger || n.Contains("lava") || n.Contains("water") || n.Contains("kill") || n.Contains("death") || n.Contains("fire"))
                     { blocked = true; break; }
                 }
                 if (blocked) continue;

@@ -28,8 +28,7 @@ internal static class CookingPatch {
   private static bool Prefix(ItemCooking __instance) {
     var marker = __instance.GetComponent<FoodMarker>();
     if (!marker || marker.Definition == null) return true;
-    var item = __instance.GetComponent<Item>();
-    item.GetData<IntItemData>(DataEntryKey.CookedAmount);
+    __instance.GetComponent<Item>().GetData<IntItemData>(DataEntryKey.CookedAmount);
     marker.Refresh();
     if (marker.Stage >= marker.Definition.wreck && __instance.GetComponent<FoodEatAction>()) __instance.Wreck();
     return false;

@@ -66,7 +66,7 @@ public sealed class Plugin : BaseUnityPlugin {
       var marker = copy.AddComponent<FoodMarker>(); marker.foodId = food.id; Visuals.Build(item, marker);
       var cooking = copy.GetComponent<ItemCooking>() ?? copy.AddComponent<ItemCooking>(); cooking.preCooked = 0; cooking.wreckWhenCooked = false; cooking.ignoreDefaultCookBehavior = true; cooking.ignoreDefaultPoisonBehavior = true; cooking.additionalCookingBehaviors = Array.Empty<AdditionalCookingBehavior>();
       AccessTools.Field(typeof(ItemCooking), "disableCooking").SetValue(cooking, false);
-      var minecraftFoodEat = copy.AddComponent<FoodEatAction>(); minecraftFoodEat.OnCastFinished = true;
+      copy.AddComponent<FoodEatAction>().OnCastFinished = true;
       if (food.uses > 1) copy.AddComponent<Action_ReduceUses>().consumeOnFullyUsed = true;
       var loot = copy.GetComponent<LootData>() ?? copy.AddComponent<LootData>(); loot.spawnLocations = luggage; loot.Rarity = RarityFor(food.rarity); loot.banInSolo = false; loot.excludeBasedOnCustomRunSetting = false; loot.excludeFromCustomRunSelection = false; loot.useOtherItemForSpawningValidity = null; loot.rarityOverrides = new();
       new ItemContent(item).Register(definition);
