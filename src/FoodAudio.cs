@@ -4,8 +4,8 @@ namespace MinecraftFoods
     public sealed class FoodAudio : MonoBehaviour
     {
         private Item item;
-        private UnityEngine.AudioSource source;
-        private static AudioClip trigger;
+        private AudioSource source;
+        private static AudioClip eatingClip;
         private bool playing;
         private void Awake() => item = GetComponent<Item>();
         private void Update()
@@ -25,12 +25,12 @@ namespace MinecraftFoods
                     source.volume = 0.7f;
                     source.pitch = 1f;
                     if (SFX_Player.instance) source.outputAudioMixerGroup = SFX_Player.instance.defaultMixerGroup;
-                    if (!trigger)
+                    if (!eatingClip)
                     {
-                        trigger = AudioClip.Create("MCFoods_Eating", (int)(44100 * 1.6f), 1, 44100, false);
+                        eatingClip = AudioClip.Create("MCFoods_Eating", (int)(44100 * 1.6f), 1, 44100, false);
                     }
                 }
-                source.clip = trigger;
+                source.clip = eatingClip;
                 source.Play();
                 playing = true;
             }
