@@ -24,7 +24,7 @@ namespace MinecraftFoods
             var a = character.refs.afflictions;
             a.SubtractStatus(CharacterAfflictions.STATUSTYPE.Hunger, f.HungerAt(stage) / 100f);
             character.AddExtraStamina(f.BonusAt(stage) / 100f);
-            bool cooked = stage < f.scorch;
+            bool unscorched = stage < f.scorch;
             switch (f.id)
             {
                 case "pufferfish":
@@ -63,12 +63,12 @@ namespace MinecraftFoods
                 case "tropical_fish":
                     if (stage == 0 && Random.value < .2f) Apply(CharacterAfflictions.STATUSTYPE.Poison, .10f);
                     break;
-                case "honey_bottle": if (cooked) ClearPoison(); break;
-                case "milk_bucket": if (cooked) Milk(); break;
-                case "golden_apple": if (cooked) Golden(false); break;
-                case "enchanted_golden_apple": if (cooked) Golden(true); break;
-                case "chorus_fruit": if (cooked) Teleport(); break;
-                case "suspicious_stew": if (cooked) Stew(); break;
+                case "honey_bottle": if (unscorched) ClearPoison(); break;
+                case "milk_bucket": if (unscorched) Milk(); break;
+                case "golden_apple": if (unscorched) Golden(false); break;
+                case "enchanted_golden_apple": if (unscorched) Golden(true); break;
+                case "chorus_fruit": if (unscorched) Teleport(); break;
+                case "suspicious_stew": if (unscorched) Stew(); break;
             }
             if (f.BurnPoisonAt(stage) > 0) Apply(CharacterAfflictions.STATUSTYPE.Poison, f.BurnPoisonAt(stage));
             Plugin.Log.LogInfo($"EAT {f.id} stage={stage} nutrition={f.HungerAt(stage):F2}/{f.BonusAt(stage):F2} receiver={character.photonView.ViewID} airport={InAirport(a)}");
@@ -93,10 +93,10 @@ namespace MinecraftFoods
         private void Golden(bool enchanted)
         {
             float invTime = enchanted ? 12 : 5;
-            var affliction = character.refs.afflictions;
-            if (!affliction.HasAfflictionType(Affliction.AfflictionType.Invincibility, out var existing) ||
+            var afflictions = character.refs.afflictions;
+            if (!afflictions.HasAfflictionType(Affliction.AfflictionType.Invincibility, out var existing) ||
                 existing.totalTime - existing.timeElapsed < invTime)
-                affliction.AddAffliction(new Affliction_Invincibility { totalTime = invTime });
+                afflictions.AddAffliction(new Affliction_Invincibility { totalTime = invTime });
             else invTime = existing.totalTime - existing.timeElapsed;
             Shield = Mathf.Max(Shield, enchanted ? .8f : .2f);
             shieldUntil = Time.time + 60;

@@ -89,10 +89,10 @@ public sealed class Plugin : BaseUnityPlugin {
   void InstallInfoIntegration() {
     Type type = AccessTools.TypeByName("ItemInfoDisplay.Plugin"); MethodInfo method = type == null ? null : AccessTools.Method(type, "ProcessItemGameObject", new[] { typeof(Item) });
     if (method == null) return;
-    harmony.Patch(method, prefix: new HarmonyMethod(typeof(Plugin), nameof(AfterExternalInfo))); externalInfo = true;
+    harmony.Patch(method, prefix: new HarmonyMethod(typeof(Plugin), nameof(ReplaceExternalInfo))); externalInfo = true;
   }
   // Replaces ItemInfoDisplay's text for this mod's foods and skips its own processing.
-  static bool AfterExternalInfo(Item __0) {
+  static bool ReplaceExternalInfo(Item __0) {
     var marker = __0 ? __0.GetComponent<FoodMarker>() : null;
     if (!marker || !ShowInfo.Value) return true;
     Type plugin = AccessTools.TypeByName("ItemInfoDisplay.Plugin"); FieldInfo meshField = AccessTools.Field(plugin, "itemInfoDisplayTextMesh");
